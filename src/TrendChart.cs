@@ -202,8 +202,8 @@ public sealed class TrendChart : FrameworkElement
         foreach (var (series, seriesIndex) in _series.Select((series, index) => (series, index)))
         {
             foreach (var definition in new[] {
-                (series.Points, series.Name),
-                (series.ThresholdPoints, series.ThresholdName)
+                (Points: series.Points, Name: series.Name),
+                (Points: series.ThresholdPoints, Name: series.ThresholdName)
             })
             {
                 var points = definition.Points;
