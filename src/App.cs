@@ -78,8 +78,23 @@ public partial class App : Application
 {
     internal StartupOptions StartupOptions { get; private set; }
 
+    /// <summary>Loaded once at start; the main window reads and changes them.</summary>
+    internal UserSettings Settings { get; private set; } = new();
+
     protected override void OnStartup(StartupEventArgs e)
     {
+        // Loaded before the arguments are parsed, so a bad argument is reported in the user's
+        // language.
+        Settings = UserSettings.Load(out var settingsError);
+        AppLanguage.Code = Settings.Language;
+        if (settingsError is not null)
+            MessageBox.Show(
+                AppLanguage.T("Die Benutzereinstellungen konnten nicht geladen werden:", "User settings could not be loaded:", "Impossibile caricare le impostazioni utente:", "No se pudo cargar la configuración de usuario:")
+                    + Environment.NewLine + settingsError,
+                AppLanguage.T("Benutzereinstellungen", "User settings", "Impostazioni utente", "Configuración de usuario"),
+                MessageBoxButton.OK,
+                MessageBoxImage.Warning);
+
         try
         {
             // Only these exception types count as bad arguments. Anything else propagates out of

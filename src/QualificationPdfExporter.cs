@@ -369,7 +369,7 @@ internal static class QualificationPdfExporter
         return Convert.ToString(value, CultureInfo.CurrentCulture) ?? "";
     }
 
-    private static string FormatTime(TimeSpan value, int timeFormat)
+    internal static string FormatTime(TimeSpan value, int timeFormat)
     {
         // Adding to DateTime.MinValue lets clock patterns format the time of day. The day part of
         // a span of 24 hours or more is dropped by these patterns; only the "c" fallback keeps it.
