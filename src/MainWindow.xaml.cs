@@ -2,18 +2,21 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Security;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using Microsoft.VisualBasic.FileIO;
 using Microsoft.Win32;
+using PdfSharp;
 
 namespace ProbeQualificationViewer;
 
 /// <summary>
-/// The program's window: chooses and imports result files, filters them by date and shows them in
-/// the table; its menus open the settings, column, help and About dialogs.
+/// The program's window: chooses and imports result files, filters them by date, shows them in the
+/// table and as trend charts, and saves them as PDF; its menus open the settings, column, help and
+/// About dialogs.
 /// </summary>
 public partial class MainWindow : Window
 {
@@ -25,6 +28,8 @@ public partial class MainWindow : Window
         ("sv", "Svenska"), ("nl", "Nederlands"), ("tr", "Türkçe"), ("hu", "Magyar"),
         ("zh", "中文"), ("ja", "日本語"), ("ko", "한국어"), ("ru", "Русский")
     ];
+
+    private static readonly PageSize[] PaperSizes = [PageSize.A4, PageSize.A3, PageSize.Letter];
 
     private readonly UserSettings _settings = ((App)Application.Current).Settings;
     private readonly CellFormatter _cellFormatter;
@@ -38,6 +43,7 @@ public partial class MainWindow : Window
     private Func<string> _status = () => AppLanguage.T("Noch keine Daten importiert.", "No data imported yet.", "Nessun dato ancora importato.", "Todavía no se han importado datos.");
     private Func<string> _statusNote = () => "";
     private bool _applyingTexts;
+    private bool _updatingTrend;
 
     public MainWindow()
     {
@@ -50,8 +56,14 @@ public partial class MainWindow : Window
             languageMenu.Items.Add(item);
         }
         weeksBox.Text = _weeks.ToString(CultureInfo.CurrentCulture);
+        paperSizeComboBox.ItemsSource = PaperSizes.Select(size => size.ToString()).ToArray();
         BuildColumns();
         ApplyTexts();
+        // Each box's index is the value it stands for (PaperSizes, PdfGrouping, PdfFormHighlight).
+        paperSizeComboBox.SelectedIndex = 0;
+        groupingComboBox.SelectedIndex = 0;
+        highlightComboBox.SelectedIndex = 0;
+        scopeComboBox.SelectedIndex = 0;
         dateRangeComboBox.SelectedIndex = 0;
     }
 
@@ -66,6 +78,16 @@ public partial class MainWindow : Window
         2 => "dd.MM.yyyy",
         3 => "MM/dd/yyyy",
         _ => CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern
+    };
+
+    /// <summary>The trend charts' date and time format, from the stored date and time formats.</summary>
+    private string TrendDateTimeFormat => DateFormat + " " + _settings.TimeFormatIndex switch
+    {
+        1 => "HH:mm:ss",
+        2 => "HH:mm",
+        3 => "hh:mm:ss tt",
+        4 => "hh:mm tt",
+        _ => "HH:mm:ss.FFFFFFF"
     };
 
     /// <summary>The filtered rows in the grid's sorted order, as the PDF table takes them.</summary>
@@ -100,9 +122,31 @@ public partial class MainWindow : Window
             AppLanguage.T("Vorherige Kalenderwoche", "Previous calendar week", "Settimana precedente", "Semana anterior"),
             AppLanguage.T("Letzte X Wochen", "Last X weeks", "Ultime X settimane", "Últimas X semanas"));
         weeksLabel.Text = AppLanguage.T("Wochen:", "Weeks:", "Settimane:", "Semanas:");
+        paperSizeLabel.Text = AppLanguage.T("PDF-Papierformat:", "PDF paper size:", "Formato carta PDF:", "Tamaño de papel PDF:");
+        groupingLabel.Text = AppLanguage.T("PDF-Gruppierung:", "PDF grouping:", "Raggruppamento PDF:", "Agrupación PDF:");
+        SetItems(groupingComboBox,
+            AppLanguage.T("Keine", "None", "Nessuno", "Ninguno"),
+            ColumnLayout.Caption(nameof(QualificationResult.ProbeName)),
+            AppLanguage.T("Datum", "Date", "Data", "Fecha"));
+        highlightLabel.Text = AppLanguage.T("PDF-Grenzwerthervorhebung:", "PDF threshold highlighting:", "Evidenziazione soglie PDF:", "Resaltado de umbrales PDF:");
+        SetItems(highlightComboBox,
+            AppLanguage.T("Keine Hervorhebung", "No highlighting", "Nessuna evidenziazione", "Sin resaltado"),
+            AppLanguage.T("Rot", "Red", "Rosso", "Rojo"),
+            AppLanguage.T("Unterstrichen", "Underlined", "Sottolineato", "Subrayado"));
+        scopeLabel.Text = AppLanguage.T("Umfang der Trend-PDF:", "Trend PDF scope:", "Ambito del PDF di trend:", "Alcance del PDF de tendencia:");
+        SetItems(scopeComboBox,
+            AppLanguage.T("Aktueller Taster und Tastspitze", "Current probe and tip", "Tastatore e punta correnti", "Palpador y punta actuales"),
+            AppLanguage.T("Alle Tastspitzen des aktuellen Tasters", "All tips of current probe", "Tutte le punte del tastatore corrente", "Todas las puntas del palpador actual"),
+            AppLanguage.T("Alle Taster und Tastspitzen", "All probes and tips", "Tutti i tastatori e le punte", "Todos los palpadores y puntas"));
+        combineCheckBox.Content = AppLanguage.T("Tabelle und Trend in einer PDF kombinieren", "Combine table and trend in one PDF", "Combina tabella e trend in un unico PDF", "Combinar tabla y tendencia en un PDF");
+        savePdfButton.Content = AppLanguage.T("Als PDF speichern...", "Save as PDF...", "Salva come PDF...", "Guardar como PDF...");
         tableTab.Header = AppLanguage.T("Tabelle", "Table", "Tabella", "Tabla");
         foreach (var column in resultsGrid.Columns)
             column.Header = ColumnLayout.Caption(column.SortMemberPath);
+        trendTab.Header = AppLanguage.T("Trend", "Trend", "Trend", "Tendencia");
+        probeLabel.Text = AppLanguage.T("Tastername:", "Probe name:", "Nome tastatore:", "Nombre del palpador:");
+        tipLabel.Text = AppLanguage.T("Tipname:", "Tip name:", "Nome punta:", "Nombre de la punta:");
+        RefreshCharts();
         UpdateFileBox();
         ShowStatus();
         _applyingTexts = false;
@@ -342,6 +386,7 @@ public partial class MainWindow : Window
         _view?.Refresh();
         UpdateColumnVisibility();
         ShowStatus();
+        RefreshProbes();
     }
 
     private void DateRange_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -451,6 +496,243 @@ public partial class MainWindow : Window
     }
 
     private void About_Click(object sender, RoutedEventArgs e) => new AboutWindow { Owner = this }.ShowDialog();
+
+    /// <summary>Lists the filtered rows' probes, keeping the chosen one while it is still there.</summary>
+    private void RefreshProbes()
+    {
+        _updatingTrend = true;
+        var probe = probeComboBox.SelectedItem;
+        probeComboBox.ItemsSource = ShownRows.Select(row => row.ProbeName).Distinct().Order(StringComparer.CurrentCulture).ToArray();
+        probeComboBox.SelectedItem = probe;
+        _updatingTrend = false;
+        RefreshTips();
+    }
+
+    /// <summary>Lists the chosen probe's tips, keeping the chosen one while it is still there.</summary>
+    private void RefreshTips()
+    {
+        _updatingTrend = true;
+        var tip = tipComboBox.SelectedItem;
+        tipComboBox.ItemsSource = ShownRows.Where(row => row.ProbeName == (string?)probeComboBox.SelectedItem)
+            .Select(row => row.TipName).Distinct().Order(StringComparer.CurrentCulture).ToArray();
+        tipComboBox.SelectedItem = tip;
+        _updatingTrend = false;
+        RefreshCharts();
+    }
+
+    private void Probe_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        if (!_updatingTrend)
+            RefreshTips();
+    }
+
+    private void Tip_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        if (!_updatingTrend)
+            RefreshCharts();
+    }
+
+    /// <summary>Shows the charts of the chosen probe and tip, or why there are none.</summary>
+    private void RefreshCharts()
+    {
+        chartPanel.Children.Clear();
+        if (probeComboBox.SelectedItem is not string || tipComboBox.SelectedItem is not string)
+        {
+            trendMessage.Text = AppLanguage.T("Taster und Tastspitze auswählen, um ihren Trend anzuzeigen.", "Select a probe and tip to display their trend.", "Selezionare un tastatore e una punta per visualizzarne il trend.", "Seleccione un palpador y una punta para ver su tendencia.");
+            return;
+        }
+        var rows = Combinations(0).SingleOrDefault().Rows ?? [];
+        if (rows.Count < 2)
+        {
+            trendMessage.Text = AppLanguage.T("Für einen Trend sind mindestens zwei Datensätze erforderlich.", "At least two records are required for a trend.", "Per un trend sono necessari almeno due record.", "Se necesitan al menos dos registros para una tendencia.");
+            return;
+        }
+        trendMessage.Text = "";
+        var (offset, form, scanning) = TrendPdfChartRenderer.CreateSeries(rows).CreateCharts(TrendDateTimeFormat, _settings.DecimalPlaces);
+        foreach (var chart in new[] { offset, form, scanning }.OfType<TrendChart>())
+        {
+            chart.MinHeight = 260;
+            chart.Margin = new Thickness(0, 0, 0, 12);
+            chartPanel.Children.Add(chart);
+        }
+    }
+
+    /// <summary>
+    /// The probe-tip combinations of the filtered rows that a trend scope takes (0: the chosen
+    /// probe and tip, 1: every tip of the chosen probe, 2: all), sorted, each with its rows.
+    /// </summary>
+    private List<(string Probe, string Tip, List<QualificationResult> Rows)> Combinations(int scope)
+    {
+        var probe = probeComboBox.SelectedItem as string;
+        var tip = tipComboBox.SelectedItem as string;
+        return ShownRows
+            .Where(row => scope switch { 0 => row.ProbeName == probe && row.TipName == tip, 1 => row.ProbeName == probe, _ => true })
+            .GroupBy(row => (row.ProbeName, row.TipName))
+            .OrderBy(group => group.Key.ProbeName, StringComparer.CurrentCulture)
+            .ThenBy(group => group.Key.TipName, StringComparer.CurrentCulture)
+            .Select(group => (group.Key.ProbeName, group.Key.TipName, group.ToList()))
+            .ToList();
+    }
+
+    /// <summary>The PDF layout's shown columns in their order.</summary>
+    private string[] PdfColumns()
+    {
+        var layout = new ColumnLayout(_settings.PdfColumns);
+        return layout.Order.Where(layout.Selected.Contains).ToArray();
+    }
+
+    /// <summary>Why the rows cannot be saved as a PDF table, or null when they can.</summary>
+    private static string? TableRefusal(IReadOnlyList<QualificationResult> rows, string[] columns) =>
+        rows.Count == 0
+            ? AppLanguage.T("Für den Tabellenexport sind keine Datensätze vorhanden.", "No records are available for table export.", "Nessun record disponibile per l'esportazione della tabella.", "No hay registros disponibles para exportar la tabla.")
+            : columns.Length == 0
+                ? AppLanguage.T("Für die PDF muss mindestens eine Spalte ausgewählt sein.", "At least one column must be selected for the PDF.", "Selezionare almeno una colonna per il PDF.", "Debe seleccionarse al menos una columna para el PDF.")
+                : QualificationPdfExporter.GetPopulatedColumnNames(rows, columns).Count == 0
+                    ? AppLanguage.T("Mindestens eine ausgewählte PDF-Spalte muss Daten enthalten.", "At least one selected PDF column must contain data.", "Almeno una colonna PDF selezionata deve contenere dati.", "Al menos una columna PDF seleccionada debe contener datos.")
+                    : null;
+
+    private string PdfTitle()
+    {
+        var now = DateTime.Now;
+        return AppLanguage.T("Tasterkalibrierungsergebnisse", "Probe qualification results", "Risultati di qualificazione del tastatore", "Resultados de calificación del palpador")
+            + " – " + AppLanguage.T("Erstellt", "Created", "Creato", "Creado")
+            + " " + now.ToString(DateFormat, CultureInfo.CurrentCulture)
+            + " " + QualificationPdfExporter.FormatTime(now.TimeOfDay, _settings.TimeFormatIndex);
+    }
+
+    /// <summary>
+    /// Writes the table of <paramref name="rows"/>, the trend pages of
+    /// <paramref name="combinations"/>, or both into one PDF, with the stored formats and the
+    /// window's PDF options.
+    /// </summary>
+    private void WritePdf(string path, IReadOnlyList<QualificationResult>? rows, string[] columns,
+        IEnumerable<(string Probe, string Tip, List<QualificationResult> Rows)>? combinations, bool overwrite)
+    {
+        var title = PdfTitle();
+        var paperSize = PaperSizes[paperSizeComboBox.SelectedIndex];
+        var grouping = (PdfGrouping)groupingComboBox.SelectedIndex;
+        var highlight = (PdfFormHighlight)highlightComboBox.SelectedIndex;
+        var pages = combinations?.Select(combination => TrendPdfChartRenderer.Render(
+            combination.Probe, combination.Tip, combination.Rows, TrendDateTimeFormat, _settings.DecimalPlaces));
+        if (rows is null)
+            QualificationPdfExporter.SaveTrend(path, title, paperSize, pages!, overwrite);
+        else if (pages is null)
+            QualificationPdfExporter.Save(path, title, paperSize, rows, columns, grouping, highlight, DateFormat,
+                _settings.TimeFormatIndex, groupByAlgorithm: true, overwrite, _settings.DecimalPlaces);
+        else
+            QualificationPdfExporter.SaveCombined(path, title, paperSize, rows, columns, grouping, highlight, DateFormat,
+                _settings.TimeFormatIndex, groupByAlgorithm: true, pages, overwrite, _settings.DecimalPlaces);
+    }
+
+    private static bool IsPdfError(Exception exception) =>
+        exception is IOException or UnauthorizedAccessException or InvalidOperationException or ArgumentException or NotSupportedException;
+
+    private void ShowPdfMessage(string message) =>
+        MessageBox.Show(this, message, AppLanguage.T("PDF-Export", "PDF export", "Esportazione PDF", "Exportación PDF"), MessageBoxButton.OK, MessageBoxImage.Warning);
+
+    /// <summary>
+    /// Saves the table, the trend pages of the chosen scope, or both (check box) as PDF: the open
+    /// tab decides between table and trend.
+    /// </summary>
+    private void SavePdf_Click(object sender, RoutedEventArgs e)
+    {
+        var combine = combineCheckBox.IsChecked == true;
+        var rows = combine || tabs.SelectedItem == tableTab ? ShownRows : null;
+        var combinations = combine || tabs.SelectedItem == trendTab ? Combinations(scopeComboBox.SelectedIndex) : null;
+        var columns = PdfColumns();
+        if (rows is not null && TableRefusal(rows, columns) is { } refusal)
+        {
+            ShowPdfMessage(refusal);
+            return;
+        }
+        if (combinations is not null)
+        {
+            var skipped = combinations.Where(combination => !TrendPdfChartRenderer.CanExport(combination.Rows)).ToList();
+            combinations = combinations.Where(combination => !skipped.Contains(combination)).ToList();
+            if (combinations.Count == 0)
+            {
+                ShowPdfMessage(AppLanguage.T(
+                    "Keine Taster-Tastspitzen-Kombination hat im gewählten Datumsbereich mindestens zwei Datensätze und einen Diagrammwert.",
+                    "No probe-tip combination has at least two records and one chart value in the selected date range.",
+                    "Nessuna combinazione tastatore-punta ha almeno due record e un valore del grafico nell'intervallo di date selezionato.",
+                    "Ninguna combinación palpador-punta tiene al menos dos registros y un valor de gráfico en el rango de fechas seleccionado."));
+                return;
+            }
+            if (skipped.Count > 0 && MessageBox.Show(this,
+                    AppLanguage.T(
+                        "Einige Taster-Tastspitzen-Kombinationen können nicht exportiert werden, weil sie weniger als zwei Datensätze oder keine Diagrammwerte haben:",
+                        "Some probe-tip combinations cannot be exported because they have fewer than two records or no chart values:",
+                        "Alcune combinazioni tastatore-punta non possono essere esportate perché hanno meno di due record o nessun valore del grafico:",
+                        "Algunas combinaciones palpador-punta no se pueden exportar porque tienen menos de dos registros o ningún valor de gráfico:")
+                        + Environment.NewLine + string.Join(Environment.NewLine, skipped.Select(combination => combination.Probe + " / " + combination.Tip))
+                        + Environment.NewLine + Environment.NewLine
+                        + AppLanguage.T("Mit den übrigen Kombinationen fortfahren?", "Continue with the remaining combinations?", "Continuare con le combinazioni rimanenti?", "¿Continuar con las combinaciones restantes?"),
+                    AppLanguage.T("PDF-Export", "PDF export", "Esportazione PDF", "Exportación PDF"),
+                    MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                return;
+        }
+
+        var dialog = new SaveFileDialog
+        {
+            Title = AppLanguage.T("Kalibrierungsergebnisse als PDF speichern", "Save qualification results as PDF", "Salva i risultati di qualificazione come PDF", "Guardar los resultados de calificación como PDF"),
+            Filter = AppLanguage.T("PDF-Dateien (*.pdf)|*.pdf", "PDF files (*.pdf)|*.pdf", "File PDF (*.pdf)|*.pdf", "Archivos PDF (*.pdf)|*.pdf"),
+            // The question below names the file in the program's own language.
+            OverwritePrompt = false
+        };
+        if (dialog.ShowDialog(this) != true)
+            return;
+        string path;
+        try
+        {
+            path = Path.GetFullPath(dialog.FileName);
+        }
+        catch (Exception exception) when (exception is ArgumentException or NotSupportedException or PathTooLongException or SecurityException)
+        {
+            ShowPdfMessage(AppLanguage.T("Der Dateiname ist ungültig:", "The file name is invalid:", "Il nome del file non è valido:", "El nombre de archivo no es válido:") + " " + dialog.FileName);
+            return;
+        }
+        if (_importedPaths.Contains(path, StringComparer.OrdinalIgnoreCase))
+        {
+            ShowPdfMessage(AppLanguage.T("Die importierte Datei darf nicht überschrieben werden.", "The imported file must not be overwritten.", "Il file importato non può essere sovrascritto.", "El archivo importado no se puede sobrescribir."));
+            return;
+        }
+        var newLine = Environment.NewLine;
+        if (File.Exists(path) && MessageBox.Show(this,
+                AppLanguage.T($"Die Datei existiert bereits:{newLine}{path}{newLine}Überschreiben?", $"The file already exists:{newLine}{path}{newLine}Overwrite it?", $"Il file esiste già:{newLine}{path}{newLine}Sovrascriverlo?", $"El archivo ya existe:{newLine}{path}{newLine}¿Sobrescribirlo?"),
+                AppLanguage.T("PDF-Datei ersetzen", "Replace PDF file", "Sostituisci il file PDF", "Reemplazar archivo PDF"),
+                MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
+            return;
+
+        try
+        {
+            WritePdf(path, rows, columns, combinations, overwrite: true);
+        }
+        catch (Exception exception) when (IsPdfError(exception))
+        {
+            MessageBox.Show(this,
+                AppLanguage.T("Die PDF-Datei konnte nicht gespeichert werden:", "The PDF file could not be saved:", "Impossibile salvare il file PDF:", "No se pudo guardar el archivo PDF:") + newLine + exception.Message,
+                AppLanguage.T("PDF-Export fehlgeschlagen", "PDF export failed", "Esportazione PDF non riuscita", "Error en la exportación PDF"),
+                MessageBoxButton.OK, MessageBoxImage.Error);
+            return;
+        }
+        if (MessageBox.Show(this,
+                AppLanguage.T("PDF gespeichert:", "PDF saved:", "PDF salvato:", "PDF guardado:") + newLine + path + newLine
+                    + AppLanguage.T("PDF jetzt öffnen?", "Open the PDF now?", "Aprire ora il PDF?", "¿Abrir el PDF ahora?"),
+                AppLanguage.T("PDF-Export", "PDF export", "Esportazione PDF", "Exportación PDF"),
+                MessageBoxButton.YesNo, MessageBoxImage.Information) != MessageBoxResult.Yes)
+            return;
+        try
+        {
+            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+        }
+        catch (Exception exception) when (exception is Win32Exception or InvalidOperationException)
+        {
+            MessageBox.Show(this,
+                AppLanguage.T("Die PDF-Datei wurde gespeichert, konnte aber nicht geöffnet werden:", "The PDF file was saved, but could not be opened:", "Il file PDF è stato salvato, ma non è stato possibile aprirlo:", "El archivo PDF se guardó, pero no se pudo abrir:") + " " + exception.Message,
+                AppLanguage.T("PDF konnte nicht geöffnet werden", "Could not open PDF", "Impossibile aprire il PDF", "No se pudo abrir el PDF"),
+                MessageBoxButton.OK, MessageBoxImage.Warning);
+        }
+    }
 
     /// <summary>
     /// Formats the table's cells with the stored settings at the time they are shown: numbers with
