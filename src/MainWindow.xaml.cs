@@ -497,6 +497,76 @@ public partial class MainWindow : Window
 
     private void About_Click(object sender, RoutedEventArgs e) => new AboutWindow { Owner = this }.ShowDialog();
 
+    /// <summary>
+    /// Imports the files named on the command line as "Browse..." does, then writes each PDF that
+    /// the start-up options ask for. With --exit-after-export the program then ends: exit code 0
+    /// when every PDF was written, 1 when an import or an export failed.
+    /// </summary>
+    private void Window_Loaded(object sender, RoutedEventArgs e)
+    {
+        var options = ((App)Application.Current).StartupOptions;
+        if (options.InputPaths.Length == 0)
+            return;
+        var succeeded = ChooseFiles(options.InputPaths);
+        if (succeeded)
+            foreach (var (path, table, trend) in new[]
+                     {
+                         (options.TablePdfPath, true, false),
+                         (options.TrendPdfPath, false, true),
+                         (options.CombinedPdfPath, true, true)
+                     })
+                if (path is not null)
+                    succeeded &= ExportAtStartup(path, table, trend);
+        if (options.ExitAfterExport)
+            Application.Current.Shutdown(succeeded ? 0 : 1);
+    }
+
+    /// <summary>
+    /// Writes one start-up PDF with the code of "Save as PDF...", without dialogs or questions: the
+    /// table, the trend pages of every probe and tip, or both. An existing file is not replaced.
+    /// Returns whether the file was written; a failure has been reported.
+    /// </summary>
+    private bool ExportAtStartup(string path, bool table, bool trend)
+    {
+        try
+        {
+            if (File.Exists(path))
+                throw new IOException(AppLanguage.T("Datei existiert bereits: ", "File already exists: ", "Il file esiste già: ", "El archivo ya existe: ") + path);
+            var rows = ShownRows;
+            var columns = PdfColumns();
+            if (table && TableRefusal(rows, columns) is { } refusal)
+                throw new InvalidOperationException(refusal);
+            List<(string Probe, string Tip, List<QualificationResult> Rows)>? combinations = null;
+            if (trend)
+            {
+                (combinations, var skipped) = SplitExportable(Combinations(2));
+                if (combinations.Count == 0)
+                    throw new InvalidOperationException(AppLanguage.T(
+                        "Es kann kein Trend exportiert werden; mindestens zwei Datensätze und ein Diagrammwert sind erforderlich.",
+                        "No trend can be exported; at least two records and one chart value are required.",
+                        "Nessun trend esportabile; sono necessari almeno due record e un valore del grafico.",
+                        "No se puede exportar ninguna tendencia; se necesitan al menos dos registros y un valor de gráfico."));
+                if (skipped.Count > 0)
+                    ShowPdfMessage(AppLanguage.T(
+                            "Nicht exportierte Taster-Tastspitzen-Kombinationen (weniger als zwei Datensätze oder keine Diagrammwerte):",
+                            "Probe-tip combinations not exported (fewer than two records or no chart values):",
+                            "Combinazioni tastatore-punta non esportate (meno di due record o nessun valore del grafico):",
+                            "Combinaciones palpador-punta no exportadas (menos de dos registros o ningún valor de gráfico):")
+                        + Environment.NewLine + ListCombinations(skipped));
+            }
+            WritePdf(path, table ? rows : null, columns, combinations, overwrite: false);
+            return true;
+        }
+        catch (Exception exception) when (IsPdfError(exception))
+        {
+            MessageBox.Show(this,
+                AppLanguage.T("PDF-Export beim Start fehlgeschlagen:", "Startup PDF export failed:", "Esportazione PDF all'avvio non riuscita:", "Error en la exportación PDF al iniciar:") + Environment.NewLine + exception.Message,
+                AppLanguage.T("PDF-Export fehlgeschlagen", "PDF export failed", "Esportazione PDF non riuscita", "Error en la exportación PDF"),
+                MessageBoxButton.OK, MessageBoxImage.Error);
+            return false;
+        }
+    }
+
     /// <summary>Lists the filtered rows' probes, keeping the chosen one while it is still there.</summary>
     private void RefreshProbes()
     {
@@ -574,6 +644,17 @@ public partial class MainWindow : Window
             .ToList();
     }
 
+    /// <summary>Splits combinations into those that can be exported as trend pages and the others.</summary>
+    private static (List<(string Probe, string Tip, List<QualificationResult> Rows)> Exportable, List<(string Probe, string Tip, List<QualificationResult> Rows)> Skipped)
+        SplitExportable(List<(string Probe, string Tip, List<QualificationResult> Rows)> combinations)
+    {
+        var canExport = combinations.ToLookup(combination => TrendPdfChartRenderer.CanExport(combination.Rows));
+        return (canExport[true].ToList(), canExport[false].ToList());
+    }
+
+    private static string ListCombinations(IEnumerable<(string Probe, string Tip, List<QualificationResult> Rows)> combinations) =>
+        string.Join(Environment.NewLine, combinations.Select(combination => combination.Probe + " / " + combination.Tip));
+
     /// <summary>The PDF layout's shown columns in their order.</summary>
     private string[] PdfColumns()
     {
@@ -647,8 +728,7 @@ public partial class MainWindow : Window
         }
         if (combinations is not null)
         {
-            var skipped = combinations.Where(combination => !TrendPdfChartRenderer.CanExport(combination.Rows)).ToList();
-            combinations = combinations.Where(combination => !skipped.Contains(combination)).ToList();
+            (combinations, var skipped) = SplitExportable(combinations);
             if (combinations.Count == 0)
             {
                 ShowPdfMessage(AppLanguage.T(
@@ -664,7 +744,7 @@ public partial class MainWindow : Window
                         "Some probe-tip combinations cannot be exported because they have fewer than two records or no chart values:",
                         "Alcune combinazioni tastatore-punta non possono essere esportate perché hanno meno di due record o nessun valore del grafico:",
                         "Algunas combinaciones palpador-punta no se pueden exportar porque tienen menos de dos registros o ningún valor de gráfico:")
-                        + Environment.NewLine + string.Join(Environment.NewLine, skipped.Select(combination => combination.Probe + " / " + combination.Tip))
+                        + Environment.NewLine + ListCombinations(skipped)
                         + Environment.NewLine + Environment.NewLine
                         + AppLanguage.T("Mit den übrigen Kombinationen fortfahren?", "Continue with the remaining combinations?", "Continuare con le combinazioni rimanenti?", "¿Continuar con las combinaciones restantes?"),
                     AppLanguage.T("PDF-Export", "PDF export", "Esportazione PDF", "Exportación PDF"),
