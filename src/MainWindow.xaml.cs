@@ -708,8 +708,10 @@ public partial class MainWindow : Window
     private static bool IsPdfError(Exception exception) =>
         exception is IOException or UnauthorizedAccessException or InvalidOperationException or ArgumentException or NotSupportedException;
 
+    private static string PdfExportTitle => AppLanguage.T("PDF-Export", "PDF export", "Esportazione PDF", "Exportación PDF");
+
     private void ShowPdfMessage(string message) =>
-        MessageBox.Show(this, message, AppLanguage.T("PDF-Export", "PDF export", "Esportazione PDF", "Exportación PDF"), MessageBoxButton.OK, MessageBoxImage.Warning);
+        MessageBox.Show(this, message, PdfExportTitle, MessageBoxButton.OK, MessageBoxImage.Warning);
 
     /// <summary>
     /// Saves the table, the trend pages of the chosen scope, or both (check box) as PDF: the open
@@ -747,7 +749,7 @@ public partial class MainWindow : Window
                         + Environment.NewLine + ListCombinations(skipped)
                         + Environment.NewLine + Environment.NewLine
                         + AppLanguage.T("Mit den übrigen Kombinationen fortfahren?", "Continue with the remaining combinations?", "Continuare con le combinazioni rimanenti?", "¿Continuar con las combinaciones restantes?"),
-                    AppLanguage.T("PDF-Export", "PDF export", "Esportazione PDF", "Exportación PDF"),
+                    PdfExportTitle,
                     MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                 return;
         }
@@ -798,7 +800,7 @@ public partial class MainWindow : Window
         if (MessageBox.Show(this,
                 AppLanguage.T("PDF gespeichert:", "PDF saved:", "PDF salvato:", "PDF guardado:") + newLine + path + newLine
                     + AppLanguage.T("PDF jetzt öffnen?", "Open the PDF now?", "Aprire ora il PDF?", "¿Abrir el PDF ahora?"),
-                AppLanguage.T("PDF-Export", "PDF export", "Esportazione PDF", "Exportación PDF"),
+                PdfExportTitle,
                 MessageBoxButton.YesNo, MessageBoxImage.Information) != MessageBoxResult.Yes)
             return;
         try
