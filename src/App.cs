@@ -83,6 +83,9 @@ public partial class App : Application
 
     protected override void OnStartup(StartupEventArgs e)
     {
+        // Set before any PDF work: PDFsharp's Core build otherwise finds no font under Windows either.
+        PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+
         // Loaded before the arguments are parsed, so a bad argument is reported in the user's
         // language.
         Settings = UserSettings.Load(out var settingsError);
