@@ -259,6 +259,8 @@ internal static class AppLanguage
         ["Import failed"] = "Échec de l'importation",
         ["The selected files use different separators. Only files with matching separators can be imported together."] =
             "Les fichiers sélectionnés utilisent des séparateurs différents. Seuls les fichiers ayant les mêmes séparateurs peuvent être importés ensemble.",
+        [" The selected files use different separators. Only files with matching separators can be imported together."] =
+            " Les fichiers sélectionnés utilisent des séparateurs différents. Seuls les fichiers ayant les mêmes séparateurs peuvent être importés ensemble.",
         ["About"] = "À propos de",
         ["Version"] = "Version",
         ["Application for viewing probe qualification results."] = "Application d'affichage des résultats de qualification des palpeurs.",
@@ -418,7 +420,7 @@ internal static class AppLanguage
 
         // The source text may use either "\n" or "\r\n" between its lines. The French text is
         // always rebuilt with Environment.NewLine.
-        match = System.Text.RegularExpressions.Regex.Match(english, "^The file already exists:\\r?\\n(.+)\\r?\\nOverwrite it\\?$");
+        match = System.Text.RegularExpressions.Regex.Match(english, "^The file already exists:\\r?\\n([^\\r\\n]+)\\r?\\nOverwrite it\\?$");
         if (match.Success)
         {
             // Environment.NewLine is "\r\n" on Windows, so the dialog text keeps one consistent
