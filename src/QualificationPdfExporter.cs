@@ -61,7 +61,10 @@ internal static class QualificationPdfExporter
             {
                 // Columns are chosen from ColumnRows rather than Rows, so every subgroup of one
                 // algorithm, or every probe or date group, shows the same columns as its siblings.
-                var properties = GetPopulatedColumnNames(tableGroup.ColumnRows, columnNames)
+                // Without rows no column holds data, so the header-only table shows every selected one.
+                var properties = (tableGroup.ColumnRows.Length == 0
+                        ? columnNames.Where(name => typeof(QualificationResult).GetProperty(name) != null)
+                        : GetPopulatedColumnNames(tableGroup.ColumnRows, columnNames))
                     .Select(name => typeof(QualificationResult).GetProperty(name)!).ToArray();
                 if (properties.Length == 0) throw new InvalidOperationException(AppLanguage.T(
                         "Für den PDF-Abschnitt muss mindestens eine gefüllte Spalte ausgewählt sein.",
