@@ -73,7 +73,7 @@ public sealed class QualificationResult
             ReferenceProbeMarkers.Any(marker => token.StartsWith(marker, StringComparison.OrdinalIgnoreCase)));
     }
 
-    [BrowsableAttribute(false)]
+    [Browsable(false)]
     public DateTimeOffset Timestamp { get; }
 
     /// <summary>
@@ -262,10 +262,10 @@ public sealed class QualificationResultCollection : System.Collections.ObjectMod
             .Where(columns.ContainsKey)
             .Select(name => columns[name])
             .ToArray();
-        var wholeFileNumericFormat = CreateNumberFormat(".");
-        var wholeFileCommonEuropeanNumericFormat = CreateNumberFormat(",");
-        bool everyNumberIsWholeFileDecimal = true;
-        bool everyNumberIsWholeFileCommonEuropeanDecimal = true;
+        var pointNumberFormat = CreateNumberFormat(".");
+        var commaNumberFormat = CreateNumberFormat(",");
+        bool everyNumberParsesWithPoint = true;
+        bool everyNumberParsesWithComma = true;
 
         try
         {
@@ -293,14 +293,14 @@ public sealed class QualificationResultCollection : System.Collections.ObjectMod
 
                     // NumberStyles.Float allows no group separators, so "1.5" fails under the
                     // comma format and "1,5" fails under the point format.
-                    everyNumberIsWholeFileDecimal &= decimal.TryParse(
-                        fields[columnIndex], NumberStyles.Float, wholeFileNumericFormat, out _);
-                    everyNumberIsWholeFileCommonEuropeanDecimal &= decimal.TryParse(
-                        fields[columnIndex], NumberStyles.Float, wholeFileCommonEuropeanNumericFormat, out _);
+                    everyNumberParsesWithPoint &= decimal.TryParse(
+                        fields[columnIndex], NumberStyles.Float, pointNumberFormat, out _);
+                    everyNumberParsesWithComma &= decimal.TryParse(
+                        fields[columnIndex], NumberStyles.Float, commaNumberFormat, out _);
 
                     // Once a value fails under both formats no later row can make either one
                     // valid, so sampling stops early.
-                    if (!everyNumberIsWholeFileDecimal && !everyNumberIsWholeFileCommonEuropeanDecimal)
+                    if (!everyNumberParsesWithPoint && !everyNumberParsesWithComma)
                     {
                         return null;
                     }
@@ -314,9 +314,9 @@ public sealed class QualificationResultCollection : System.Collections.ObjectMod
 
         // Equal flags mean both formats fit every value or neither did. Either way the sample
         // cannot tell them apart.
-        if (everyNumberIsWholeFileDecimal != everyNumberIsWholeFileCommonEuropeanDecimal)
+        if (everyNumberParsesWithPoint != everyNumberParsesWithComma)
         {
-            return everyNumberIsWholeFileDecimal ? "." : ",";
+            return everyNumberParsesWithPoint ? "." : ",";
         }
 
         return null;
