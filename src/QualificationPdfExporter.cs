@@ -16,7 +16,8 @@ internal static class QualificationPdfExporter
         bool SingleChart = false, byte[]? ScanningRadiusImage = null);
 
     private const double Margin = 24;
-    private const double TopMargin = 52.346456692913385;
+    // The side margin plus one centimetre (72 points per inch, 2.54 centimetres per inch).
+    private const double TopMargin = Margin + 72 / 2.54;
     private const double Padding = 3;
     private const double LineHeight = 11;
     private const double TitleLineHeight = 19;
@@ -25,7 +26,7 @@ internal static class QualificationPdfExporter
     /// The caller supplies rows in display order so filtering and sorting remain identical.</summary>
     public static void Save(string path, string title, PageSize paperSize, IReadOnlyList<QualificationResult> results,
         IReadOnlyList<string> columnNames, PdfGrouping grouping, PdfFormHighlight highlight, string dateFormat,
-        int timeFormat, bool groupByAlgorithm = false, bool overwrite = true, int decimalPlaces = 3)
+        int timeFormat, bool groupByAlgorithm = false, bool overwrite = true, int decimalPlaces = NumberFormatting.DefaultDecimalPlaces)
     {
         using var document = new PdfDocument();
         document.Info.Title = title;
@@ -42,7 +43,7 @@ internal static class QualificationPdfExporter
         var rows = results.ToArray();
         if (!Enum.IsDefined(highlight)) throw new ArgumentOutOfRangeException(nameof(highlight));
         var groups = CreateGroups(rows, grouping, dateFormat, groupByAlgorithm);
-        var headerFont = new XFont("Arial", 8.5);
+        var bodyFont = new XFont("Arial", 8.5);
         var underlineFont = new XFont("Arial", 8.5, XFontStyleEx.Underline);
         var boldFont = new XFont("Arial", 8.5, XFontStyleEx.Bold);
         var titleFont = new XFont("Arial", 15, XFontStyleEx.Bold);
@@ -82,7 +83,7 @@ internal static class QualificationPdfExporter
                 // get consistent widths. Rows are formatted again below for drawing.
                 var cells = tableGroup.ColumnRows.Select(result => properties
                     .Select(property => FormatValue(result, property, dateFormat, timeFormat, decimalPlaces)).ToArray()).ToArray();
-                var widths = MeasureColumns(measurer, contentWidth, headers, boldFont, cells, headerFont);
+                var widths = MeasureColumns(measurer, contentWidth, headers, boldFont, cells, bodyFont);
                 var wrappedHeader = WrapRow(measurer, headers, boldFont, widths);
                 var headerTextHeight = wrappedHeader.Max(lines => lines.Count) * LineHeight + 2 * Padding;
                 // Each group after the first starts on a new page. The first group reuses the page
@@ -90,10 +91,10 @@ internal static class QualificationPdfExporter
                 if (!isFirstGroup) page = AddPage(document, paperSize);
                 isFirstGroup = false;
                 var groupLines = tableGroup.Title == null ? [] : WrapText(measurer, tableGroup.Title, boldFont, contentWidth);
-                // The extra 3 points match the Padding offset DrawPageHeader adds before drawing
-                // the header row.
+                // The extra Padding matches the offset DrawPageHeader adds before drawing the header
+                // row.
                 var firstRowTop = TopMargin + titleLines.Count * TitleLineHeight
-                    + groupLines.Count * LineHeight + 3 + headerTextHeight;
+                    + groupLines.Count * LineHeight + Padding + headerTextHeight;
                 // Capacity of an empty page below the repeated header. Continuation pages reuse
                 // firstRowTop, so this holds for every page of the group.
                 var availableRowLines = (int)Math.Floor((pageBottom - firstRowTop - 2 * Padding) / LineHeight);
@@ -109,7 +110,7 @@ internal static class QualificationPdfExporter
                 foreach (var result in tableGroup.Rows)
                 {
                     var rowText = properties.Select(property => FormatValue(result, property, dateFormat, timeFormat, decimalPlaces)).ToArray();
-                    var wrapped = WrapRow(measurer, rowText, headerFont, widths);
+                    var wrapped = WrapRow(measurer, rowText, bodyFont, widths);
                     var cellHighlights = properties.Select(property => GetCellHighlight(result, property.Name, highlight)).ToArray();
                     var lineCount = wrapped.Max(lines => lines.Count);
                     for (var start = 0; start < lineCount; )
@@ -135,7 +136,7 @@ internal static class QualificationPdfExporter
                             fitLines = availableRowLines;
                         }
                         var count = Math.Min(remainingLines, fitLines);
-                        y += DrawRow(graphics, y, widths, wrapped, start, count, headerFont, rightAligned, false, cellHighlights, underlineFont);
+                        y += DrawRow(graphics, y, widths, wrapped, start, count, bodyFont, rightAligned, false, cellHighlights, underlineFont);
                         start += count;
                     }
                 }
@@ -157,7 +158,7 @@ internal static class QualificationPdfExporter
         IReadOnlyList<QualificationResult> results, IReadOnlyList<string> columnNames,
         PdfGrouping grouping, PdfFormHighlight highlight, string dateFormat, int timeFormat,
         bool groupByAlgorithm, IEnumerable<TrendPdfPage> trendPages, bool overwrite = true,
-        int decimalPlaces = 3)
+        int decimalPlaces = NumberFormatting.DefaultDecimalPlaces)
     {
         using var document = new PdfDocument();
         document.Info.Title = title;
@@ -318,12 +319,12 @@ internal static class QualificationPdfExporter
         return grouping switch
         {
             PdfGrouping.ProbeName => rows.GroupBy(result => result.ProbeName, StringComparer.Ordinal)
-                .Select(group => { var r = group.ToArray(); return new PdfGroup(
+                .Select(group => new PdfGroup(
                     AppLanguage.T("Tastername: ", "Probe name: ", "Nome tastatore: ",
-                        "Nombre del palpador: ") + group.Key, r, rows); }).ToList(),
+                        "Nombre del palpador: ") + group.Key, group.ToArray(), rows)).ToList(),
             PdfGrouping.QualificationDate => rows.GroupBy(result => result.QualificationDate)
-                .Select(group => { var r = group.ToArray(); return new PdfGroup(
-                    AppLanguage.T("Datum: ", "Date: ", "Data: ", "Fecha: ") + group.Key.ToString(dateFormat, CultureInfo.CurrentCulture), r, rows); }).ToList(),
+                .Select(group => new PdfGroup(
+                    AppLanguage.T("Datum: ", "Date: ", "Data: ", "Fecha: ") + group.Key.ToString(dateFormat, CultureInfo.CurrentCulture), group.ToArray(), rows)).ToList(),
             _ => throw new ArgumentOutOfRangeException(nameof(grouping))
         };
     }
@@ -395,7 +396,7 @@ internal static class QualificationPdfExporter
         return page;
     }
 
-    private static double[] MeasureColumns(TextMeasurer graphics, double availableWidth,
+    private static double[] MeasureColumns(TextMeasurer measurer, double availableWidth,
         string[] headers, XFont headerFont, string[][] rows, XFont bodyFont)
     {
         // The header and every long word must fit without hyphenation.
@@ -403,11 +404,11 @@ internal static class QualificationPdfExporter
         // receives an equal share of the printable width as its floor.
         var minimum = Math.Min(25, availableWidth / headers.Length);
         var minimumWidths = headers.Select(header =>
-            Math.Max(minimum, MeasureWords(graphics, header, headerFont))).ToArray();
+            Math.Max(minimum, MeasureWords(measurer, header, headerFont))).ToArray();
         // The preferred width is the text width plus padding, capped at 150 points, but never
         // below the minimum needed for the longest word.
         var widths = headers.Select((header, index) => Math.Max(minimumWidths[index],
-            Math.Min(150, graphics.Width(header, headerFont) + 2 * Padding))).ToArray();
+            Math.Min(150, measurer.Width(header, headerFont) + 2 * Padding))).ToArray();
         foreach (var row in rows)
         {
             for (var index = 0; index < row.Length; index++)
@@ -415,8 +416,8 @@ internal static class QualificationPdfExporter
                 var value = row[index];
                 foreach (var line in SplitLines(value))
                 {
-                    minimumWidths[index] = Math.Max(minimumWidths[index], MeasureWords(graphics, line, bodyFont));
-                    widths[index] = Math.Max(widths[index], Math.Min(150, graphics.Width(line, bodyFont) + 2 * Padding));
+                    minimumWidths[index] = Math.Max(minimumWidths[index], MeasureWords(measurer, line, bodyFont));
+                    widths[index] = Math.Max(widths[index], Math.Min(150, measurer.Width(line, bodyFont) + 2 * Padding));
                 }
                 // A long word can push the minimum above a capped preferred width, so the
                 // preferred width is raised to match.
@@ -463,8 +464,8 @@ internal static class QualificationPdfExporter
         var compressionFactor = distributable / totalSlack;
         return measurementSlack.Select(width => floor + width * compressionFactor).ToArray();
     }
-    private static double MeasureWords(TextMeasurer graphics, string text, XFont font) =>
-        text.Split(' ').Max(word => graphics.Width(word, font)) + 2 * Padding;
+    private static double MeasureWords(TextMeasurer measurer, string text, XFont font) =>
+        text.Split(' ').Max(word => measurer.Width(word, font)) + 2 * Padding;
 
     private static XGraphics DrawPageHeader(PdfPage page, List<string> titleLines, XFont titleFont,
         List<string> groupLines, List<string>[] header, XFont headerFont, double[] widths, bool[] rightAligned)
@@ -503,7 +504,7 @@ internal static class QualificationPdfExporter
             // Underline needs the separate underline font; without one the regular font is used
             // and the highlight is not shown.
             var cellFont = highlight == PdfFormHighlight.Underline ? underlineFont ?? font : font;
-            var brush = highlight == PdfFormHighlight.Red ? XBrushes.Red : (XBrush)XBrushes.Black;
+            var brush = highlight == PdfFormHighlight.Red ? XBrushes.Red : XBrushes.Black;
             // Cells with fewer wrapped lines than the row simply stop early, leaving blank space
             // in the bordered cell.
             for (var line = firstLine; line < Math.Min(firstLine + count, cells[index].Count); line++)
@@ -517,16 +518,16 @@ internal static class QualificationPdfExporter
         return height;
     }
 
-    private static List<string>[] WrapRow(TextMeasurer graphics, string[] row, XFont font, double[] widths) =>
-        row.Select((value, index) => WrapText(graphics, value, font, widths[index] - 2 * Padding)).ToArray();
+    private static List<string>[] WrapRow(TextMeasurer measurer, string[] row, XFont font, double[] widths) =>
+        row.Select((value, index) => WrapText(measurer, value, font, widths[index] - 2 * Padding)).ToArray();
 
-    private static List<string> WrapText(TextMeasurer graphics, string value, XFont font, double width)
+    private static List<string> WrapText(TextMeasurer measurer, string value, XFont font, double width)
     {
         var lines = new List<string>();
         foreach (var logicalLine in SplitLines(value))
         {
             var remaining = logicalLine;
-            while (graphics.Width(remaining, font) > width)
+            while (measurer.Width(remaining, font) > width)
             {
                 // Binary search over text element boundaries for the longest
                 // prefix that still fits the available width.
@@ -541,7 +542,7 @@ internal static class QualificationPdfExporter
                 while (low <= high)
                 {
                     var mid = (low + high) / 2;
-                    if (graphics.Width(remaining[..clusters[mid]], font) <= width)
+                    if (measurer.Width(remaining[..clusters[mid]], font) <= width)
                     {
                         split = clusters[mid];
                         low = mid + 1;
