@@ -30,7 +30,7 @@ public sealed class TrendChart : FrameworkElement
     public string DateTimeFormat { get; set; } = "dd.MM.yyyy HH:mm";
 
     /// <summary>Gets or sets the number of decimal places used for measured and axis values.</summary>
-    public int DecimalPlaces { get; set; } = 3;
+    public int DecimalPlaces { get; set; } = NumberFormatting.DefaultDecimalPlaces;
 
     static TrendChart()
     {
@@ -201,13 +201,11 @@ public sealed class TrendChart : FrameworkElement
         string? nearestSeriesName = null;
         foreach (var (series, seriesIndex) in _series.Select((series, index) => (series, index)))
         {
-            foreach (var definition in new[] {
-                (Points: series.Points, Name: series.Name),
-                (Points: series.ThresholdPoints, Name: series.ThresholdName)
+            foreach (var (points, seriesName) in new[] {
+                (series.Points, series.Name),
+                (series.ThresholdPoints, series.ThresholdName)
             })
             {
-                var points = definition.Points;
-                var seriesName = definition.Name;
                 // Threshold points without a threshold name are skipped and never produce a
                 // tooltip.
                 if (points is null || seriesName is null)
@@ -572,7 +570,7 @@ public sealed class TrendChart : FrameworkElement
         var x = layout.PointCount <= 1
             ? layout.Left + (layout.Right - layout.Left) / 2
             : layout.Left + (double)index / (layout.PointCount - 1) * (layout.Right - layout.Left);
-        var y = plotBottom - (((double)value) - minimum) / (maximum - minimum) * plotHeight;
+        var y = plotBottom - ((double)value - minimum) / (maximum - minimum) * plotHeight;
         position = new Point(x, y);
         return true;
     }
