@@ -2,9 +2,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 
-using HorizontalAlign = System.Windows.HorizontalAlignment;
-using Panel = System.Windows.Controls.Panel;
-
 namespace ProbeQualificationViewer;
 
 /// <summary>
@@ -44,7 +41,7 @@ internal sealed class ColumnSettingsWindow : Window
         scope.Children.Add(Button(AppLanguage.T("Anzeige → PDF", "Display → PDF", "Visualizzazione → PDF", "Vista → PDF"), (_, _) => Copy(_displayItems, _pdfItems)));
         scope.Children.Add(Button(AppLanguage.T("PDF → Anzeige", "PDF → Display", "PDF → Visualizzazione", "PDF → Vista"), (_, _) => Copy(_pdfItems, _displayItems)));
         bottom.Children.Add(scope);
-        var actions = new WrapPanel { HorizontalAlignment = HorizontalAlign.Right };
+        var actions = new WrapPanel { HorizontalAlignment = HorizontalAlignment.Right };
         actions.Children.Add(Button(AppLanguage.T("Nach oben", "Move up", "Sposta su", "Subir"), (_, _) => MoveSelected(-1)));
         actions.Children.Add(Button(AppLanguage.T("Nach unten", "Move down", "Sposta giù", "Bajar"), (_, _) => MoveSelected(1)));
         actions.Children.Add(Button(AppLanguage.T("Speichern", "Save", "Salva", "Guardar"), SaveClicked));
@@ -70,12 +67,12 @@ internal sealed class ColumnSettingsWindow : Window
 
     private TabItem CreateTab(string header, ObservableCollection<ColumnItem> items)
     {
-        var list = new ListBox { ItemsSource = items, SelectionMode = SelectionMode.Single, HorizontalContentAlignment = HorizontalAlign.Stretch };
+        var list = new ListBox { ItemsSource = items, SelectionMode = SelectionMode.Single, HorizontalContentAlignment = HorizontalAlignment.Stretch };
         // Clicking the check box would otherwise toggle it without selecting the row, leaving Move
         // up and Move down acting on a different row.
         list.PreviewMouseLeftButtonDown += (_, e) =>
         {
-            if (e.OriginalSource is System.Windows.DependencyObject source
+            if (e.OriginalSource is DependencyObject source
                 && ItemsControl.ContainerFromElement(list, source) is ListBoxItem container)
                 container.IsSelected = true;
         };

@@ -48,9 +48,9 @@ namespace ProbeQualificationViewer
                 "hh:mm AM/PM"
             };
             // Items "0".."10" make each item's SelectedIndex equal to its decimal-place count, so
-            // DecimalPlaces maps index to count with no conversion. Range(0, 11) covers 0 to 10
-            // places.
-            placesComboBox.ItemsSource = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, 11), value => value.ToString(CultureInfo.InvariantCulture)));
+            // DecimalPlaces maps index to count with no conversion. The range covers 0 to
+            // MaximumDecimalPlaces places.
+            placesComboBox.ItemsSource = Enumerable.Range(0, NumberFormatting.MaximumDecimalPlaces + 1).Select(value => value.ToString(CultureInfo.InvariantCulture)).ToArray();
             // The selection is set only after ItemsSource is assigned, because the indexes refer
             // to those items. An index of -1 leaves the box with no selection.
             fieldComboBox.SelectedIndex = fieldIndex;
