@@ -33,7 +33,7 @@ sealed class AboutWindow : Window
                     ? string.Join(Environment.NewLine, packages) : "-";
         }
         catch (Exception exception) when (exception is IOException or UnauthorizedAccessException or
-            System.Text.Json.JsonException or KeyNotFoundException or InvalidOperationException)
+            JsonException or KeyNotFoundException or InvalidOperationException)
         {
             return "-";
         }

@@ -371,56 +371,56 @@ internal static class AppLanguage
         if (FrenchTranslations.TryGetValue(english, out var translation))
             return translation;
 
-        var match = System.Text.RegularExpressions.Regex.Match(english, "^Line (\\d+): expected (\\d+) fields, found (\\d+)\\.$");
+        var match = Regex.Match(english, "^Line (\\d+): expected (\\d+) fields, found (\\d+)\\.$");
         if (match.Success)
             return $"Ligne {match.Groups[1].Value} : {match.Groups[2].Value} champs attendus, {match.Groups[3].Value} trouvés.";
 
-        match = System.Text.RegularExpressions.Regex.Match(english, "^Invalid or duplicate column name in column (\\d+)\\.$");
+        match = Regex.Match(english, "^Invalid or duplicate column name in column (\\d+)\\.$");
         if (match.Success)
             return "Nom de colonne vide ou en double dans la colonne " + match.Groups[1].Value + ".";
 
-        match = System.Text.RegularExpressions.Regex.Match(english, "^Required column '(.+)' is missing\\.$");
+        match = Regex.Match(english, "^Required column '(.+)' is missing\\.$");
         if (match.Success)
             return "La colonne obligatoire '" + match.Groups[1].Value + "' est manquante.";
 
-        match = System.Text.RegularExpressions.Regex.Match(english, "^Line (\\d+): column '(.+)' is empty\\.$");
+        match = Regex.Match(english, "^Line (\\d+): column '(.+)' is empty\\.$");
         if (match.Success)
             return $"Ligne {match.Groups[1].Value} : la colonne '{match.Groups[2].Value}' est vide.";
 
-        match = System.Text.RegularExpressions.Regex.Match(english,
+        match = Regex.Match(english,
             "^Line (\\d+): invalid decimal number in column '(.+)': '(.+)'\\.$");
         if (match.Success)
             return $"Ligne {match.Groups[1].Value} : nombre décimal non valide dans la colonne '{match.Groups[2].Value}' : '{match.Groups[3].Value}'.";
 
-        match = System.Text.RegularExpressions.Regex.Match(english,
+        match = Regex.Match(english,
             "^Line (\\d+): invalid Boolean value in column '(.+)': '(.+)'\\.$");
         if (match.Success)
             return $"Ligne {match.Groups[1].Value} : valeur booléenne non valide dans la colonne '{match.Groups[2].Value}' : '{match.Groups[3].Value}'.";
 
-        match = System.Text.RegularExpressions.Regex.Match(english,
+        match = Regex.Match(english,
             "^Line (\\d+): invalid timestamp in column 'time_stamp': '(.+)'\\.$");
         if (match.Success)
             return $"Ligne {match.Groups[1].Value} : horodatage non valide dans la colonne 'time_stamp' : '{match.Groups[2].Value}'.";
 
-        match = System.Text.RegularExpressions.Regex.Match(english, "^Imported: (\\d+) records?\\.$");
+        match = Regex.Match(english, "^Imported: (\\d+) records?\\.$");
         if (match.Success)
         {
             // The count decides singular or plural, so it is parsed with the invariant culture and
             // does not depend on the UI culture just set. For example, 1 gives "1 enregistrement
             // importé." and 3 gives "3 enregistrements importés.".
-            var records = int.Parse(match.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            var records = int.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
             return $"{records} enregistrement{(records == 1 ? "" : "s")} importé{(records == 1 ? "" : "s")}.";
         }
 
         // The leading space is part of the key. This fragment is appended to a preceding sentence,
         // and the translation keeps the space so the joined text stays separated.
-        match = System.Text.RegularExpressions.Regex.Match(english, "^ In date range \\((.+)\\): (\\d+)\\.$");
+        match = Regex.Match(english, "^ In date range \\((.+)\\): (\\d+)\\.$");
         if (match.Success)
             return $" Dans la période ({match.Groups[1].Value}) : {match.Groups[2].Value}.";
 
         // The source text may use either "\n" or "\r\n" between its lines. The French text is
         // always rebuilt with Environment.NewLine.
-        match = System.Text.RegularExpressions.Regex.Match(english, "^The file already exists:\\r?\\n([^\\r\\n]+)\\r?\\nOverwrite it\\?$");
+        match = Regex.Match(english, "^The file already exists:\\r?\\n([^\\r\\n]+)\\r?\\nOverwrite it\\?$");
         if (match.Success)
         {
             // Environment.NewLine is "\r\n" on Windows, so the dialog text keeps one consistent
@@ -431,15 +431,15 @@ internal static class AppLanguage
 
         // No singular form is produced here. The count is inserted unchanged in front of the
         // plural phrase.
-        match = System.Text.RegularExpressions.Regex.Match(english, "^(\\d+) files selected$");
+        match = Regex.Match(english, "^(\\d+) files selected$");
         if (match.Success)
             return match.Groups[1].Value + " fichiers sélectionnés";
 
-        match = System.Text.RegularExpressions.Regex.Match(english, "^ Combined from (\\d+) files\\.$");
+        match = Regex.Match(english, "^ Combined from (\\d+) files\\.$");
         if (match.Success)
             return " Fusionné à partir de " + match.Groups[1].Value + " fichiers.";
 
-        match = System.Text.RegularExpressions.Regex.Match(english, "^ and (\\d+) more files$");
+        match = Regex.Match(english, "^ and (\\d+) more files$");
         if (match.Success)
             return " et " + match.Groups[1].Value + " autres fichiers";
 
@@ -447,7 +447,7 @@ internal static class AppLanguage
         // specific patterns above. Singleline lets the inner message span several lines. The inner
         // message is copied through untranslated. The greedy file-name group stops at the last "':
         // " in the text.
-        match = System.Text.RegularExpressions.Regex.Match(english, "^File '(.+)': (.*)$", System.Text.RegularExpressions.RegexOptions.Singleline);
+        match = Regex.Match(english, "^File '(.+)': (.*)$", RegexOptions.Singleline);
         if (match.Success)
             return "Fichier '" + match.Groups[1].Value + "' : " + match.Groups[2].Value;
 
@@ -758,7 +758,7 @@ internal static class AppLanguage
         {
             // Regex.Match with a pattern string uses the static regex cache, so the patterns are
             // not rebuilt for every call once they are cached.
-            var match = System.Text.RegularExpressions.Regex.Match(english, pattern.English);
+            var match = Regex.Match(english, pattern.English);
             if (match.Success)
                 return match.Result(Code == "pl" ? pattern.Pl : pattern.Cs);
         }

@@ -11,11 +11,11 @@ internal static class OptionalResultColumns
     /// Built once per process. Only Nullable&lt;T&gt; value-type properties count, so
     /// reference-type properties such as strings are never treated as optional.
     /// </summary>
-    private static readonly HashSet<string> Names = System.Linq.Enumerable.ToHashSet(
+    private static readonly HashSet<string> Names =
         TypeDescriptor.GetProperties(typeof(QualificationResult)).Cast<PropertyDescriptor>()
             .Where(property => Nullable.GetUnderlyingType(property.PropertyType) is not null)
-            .Select(property => property.Name),
-        StringComparer.Ordinal);
+            .Select(property => property.Name)
+            .ToHashSet(StringComparer.Ordinal);
 
     /// <summary>
     /// Checks whether a <see cref="QualificationResult"/> property is nullable and therefore optional as a column.
